@@ -1,0 +1,5 @@
+public static class Tags
+{
+    public const string Player = "Player";
+    public const string CameraConfiner = "CameraConfiner";
+}
