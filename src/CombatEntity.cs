@@ -86,7 +86,7 @@ public class CombatEntity : MonoBehaviour
         {
             var spawnedhealthbar = Instantiate(_healthBarPrefab, transform);
             _healthBar = spawnedhealthbar.GetComponent<HealthBar>();
-            _healthBar.Initialize(_health, _maxHealth, false);
+            _healthBar.Initialize(_health, _maxHealth, CompareTag(Tags.Player));
         }
     }
 
