@@ -156,12 +156,12 @@ namespace UnityEngine
             get => _enabled;
             set
             {
-                if (!value && Host.LiveBehaviours(gameObject).Contains(this))
+                var wasLive = this is MonoBehaviour { awoken: true } && _enabled && gameObject.activeInHierarchy;
+                _enabled = value;
+                if (wasLive && !value)
                 {
-                    _enabled = false;
                     Host.Call(this, "OnDisable");
                 }
-                _enabled = value;
             }
         }
     }
