@@ -22,8 +22,6 @@ namespace UnityEngine
     public enum RigidbodyConstraints
     {
         None = 0,
-        FreezePositionX = 2,
-        FreezePositionY = 4,
         FreezePositionZ = 8,
         FreezeRotation = 112,
     }
@@ -91,7 +89,6 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, bool> _bools = new();
         public void SetBool(string name, bool value) => _bools[name] = value;
-        public bool GetBool(string name) => _bools.TryGetValue(name, out var value) && value;
     }
 
     public struct AnimatorStateInfo
