@@ -20,6 +20,8 @@ public static class AdditiveSceneLoader
         yield return MonoSingleton<BlackscreenController>.Instance.FadeToBlack(0.5f);
 
         var loadedScene = SceneManager.GetActiveScene();
+        // The scene the game started in was never loaded here, so it is recorded on leaving it.
+        _loadedScenes.Add(loadedScene.name);
 
         foreach (GameObject rootGameObject in loadedScene.GetRootGameObjects())
         {

@@ -47,6 +47,18 @@ public class LevelTests
         Assert.Equal(1, builds);
         Assert.True(crate.activeSelf);
         Assert.Equal(new Vector3(4, 0, 0), crate.transform.position);
+
+        var starts = 0;
+        Host.Reset();
+        Host.RegisterScene("Start", () => { starts++; Scenes.First(Play.Staircase, "Start", "Crypt"); });
+        Host.RegisterScene("Crypt", () => Scenes.Confiner());
+        Host.LoadFirstScene("Start");
+        Play.Levels.LoadLevel(1, true);
+        Host.Run(2);
+        Play.Levels.LoadLevel(0, true);
+        Host.Run(2);
+        Assert.Equal(1, starts);
+        Assert.Equal("Start", SceneManager.GetActiveScene().name);
     }
 
     [Fact]
