@@ -233,6 +233,8 @@ public class CombatEntity : MonoBehaviour
 
         if (item is not HoldableItemDefinition)
         {
+            _heldWeapon = null;
+
             if (_animator)
             {
                 _animator.SetBool("isHoldingItem", false);

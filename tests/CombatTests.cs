@@ -40,7 +40,7 @@ public class CombatTests
     [Fact]
     public void TryHoldItem_HoldsTheWeaponsModelAtTheHoldPoint()
     {
-        var (attacker, _) = StartDuel();
+        var (attacker, target) = StartDuel();
         attacker.TryHoldItem(Scenes.Weapon("Axe", 1, 2, 0, 1));
         Host.Frame();
 
@@ -48,6 +48,12 @@ public class CombatTests
         Assert.Equal(1, holdPoint.childCount);
         Assert.Equal("Axe model", holdPoint.GetChild(0).gameObject.name);
         Assert.Equal(2, Host.Get<WeaponItemDefinition>(attacker, "_heldWeapon").MaxDamage);
+
+        attacker.TryHoldItem(Scenes.Item<ItemDefinition>("Coin"));
+        attacker.Attack(1 << Scenes.EnemyLayer);
+        Host.Run(0.5f);
+        Assert.Equal(0, holdPoint.childCount);
+        Assert.Equal(100, Play.Health(target));
     }
 
     [Fact]
