@@ -33,6 +33,7 @@ public class BaseEnemy : CombatEntity
         {
             Debug.LogError("Base Enemy does not have rigidbody");
             DestroyImmediate(gameObject);
+            return;
         }
 
         if (_heldWeapon)

@@ -25,8 +25,10 @@ public class CameraConfiner : MonoBehaviour
             if (!_confinerObject)
             {
                 Debug.LogWarning("There is no camera confiner in this scene");
-                // Only the component is disabled; the handler stays subscribed and runs on the
-                // next scene change, but nothing here enables the component again.
+                _extensionComponent.m_BoundingVolume = null;
+                // The old volume is cleared and the component disabled; the handler stays
+                // subscribed and runs on the next scene change, but nothing here enables the
+                // component again.
                 enabled = false;
 
                 return;
@@ -35,6 +37,7 @@ public class CameraConfiner : MonoBehaviour
             if (!_confinerObject.TryGetComponent(out _collider))
             {
                 Debug.LogWarning("Camera confiner does not have a collider and will not work");
+                _extensionComponent.m_BoundingVolume = null;
                 enabled = false;
 
                 return;

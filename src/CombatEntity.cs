@@ -289,8 +289,8 @@ public class CombatEntity : MonoBehaviour
 
     public void Hurt(float amount, Vector3 forceDirection = default)
     {
-        // A block stops all damage, damage events and knockback.
-        if (HasFlag(Flags.Blocking))
+        // A block stops all damage, damage events and knockback, and so does death already dealt.
+        if (HasFlag(Flags.Blocking) || _health <= 0)
         {
             return;
         }
@@ -298,10 +298,10 @@ public class CombatEntity : MonoBehaviour
         // Handlers may change the damage through the ref argument before it is applied.
         OnEntityDamaged?.Invoke(this, ref amount);
 
-        // Lethal damage leaves the health value unchanged, and Die destroys the object after this
-        // call.
+        // Lethal damage sets health to zero, and Die destroys the object after this call.
         if (_health - amount <= 0)
         {
+            _health = 0;
             Die();
         }
         else
