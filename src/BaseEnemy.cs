@@ -78,12 +78,12 @@ public class BaseEnemy : CombatEntity
 
             // Rounding the normalised direction snaps movement to eight directions. A player at
             // (-3, 0, 4) from the enemy rounds to x -1, z 1.
-            var floorX = -Mathf.RoundToInt(differenceNormalized.x);
-            var floorY = -Mathf.RoundToInt(differenceNormalized.z);
+            var directionX = -Mathf.RoundToInt(differenceNormalized.x);
+            var directionZ = -Mathf.RoundToInt(differenceNormalized.z);
 
             // Only the forward part is normalised, so diagonal steps are longer than straight ones
             // by a factor of about 1.41.
-            var moveTo = (Vector3.right * floorX) + (Vector3.forward * floorY).normalized;
+            var moveTo = (Vector3.right * directionX) + (Vector3.forward * directionZ).normalized;
 
             _rb.MovePosition(transform.position + moveTo * _moveSpeed);
         }
