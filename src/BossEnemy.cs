@@ -139,32 +139,32 @@ public class BossEnemy : BaseEnemy
     {
         // Rounding a float from 0 to 2 makes Under about twice as likely as Normal or Over, which
         // each cover only a quarter of the range.
-        AttackType attackType = (AttackType)(Mathf.RoundToInt(UnityEngine.Random.Range(0.0f, 2.0f)));
+        AttackType attackType = (AttackType)Mathf.RoundToInt(UnityEngine.Random.Range(0.0f, 2.0f));
 
-        Vector3 overlapBoxTransform = new();
+        Vector3 overlapBoxPosition;
 
         float height;
         switch (attackType)
         {
             case AttackType.Under:
-                overlapBoxTransform = transform.position;
-                overlapBoxTransform.y = _renderer.bounds.min.y;
+                overlapBoxPosition = transform.position;
+                overlapBoxPosition.y = _renderer.bounds.min.y;
                 height = 1.0f;
                 break;
             case AttackType.Over:
 
-                overlapBoxTransform = transform.position;
-                overlapBoxTransform.y = _renderer.bounds.max.y;
+                overlapBoxPosition = transform.position;
+                overlapBoxPosition.y = _renderer.bounds.max.y;
                 height = 1.0f;
                 break;
             default:
-                overlapBoxTransform = transform.position;
+                overlapBoxPosition = transform.position;
                 // A normal swing covers twice the renderer's height, centred on the boss.
                 height = _renderer.bounds.size.y * 2;
                 break;
         }
 
-        var hits = Physics.OverlapBox(overlapBoxTransform + transform.forward, new Vector3(transform.localScale.x, height, GetWeaponRange()), transform.rotation, targetMask);
+        var hits = Physics.OverlapBox(overlapBoxPosition + transform.forward, new Vector3(transform.localScale.x, height, GetWeaponRange()), transform.rotation, targetMask);
 
         foreach (var hit in hits)
         {
