@@ -42,9 +42,9 @@ public static class AdditiveSceneLoader
 
         var nextScene = SceneManager.GetSceneByName(name);
 
-        foreach (var item in nextScene.GetRootGameObjects())
+        foreach (var rootGameObject in nextScene.GetRootGameObjects())
         {
-            item.SetActive(true);
+            rootGameObject.SetActive(true);
         }
 
         // The active scene changes only after the new roots are enabled, since CameraConfiner
